@@ -1,0 +1,7 @@
+namespace instabotgram.Model
+{
+    /// <summary>Programação da entrada; nada a lê ainda.</summary>
+    public class ModelProgramAction
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace instabotgram.Model
+{
+    public class ModelSettings
+    {
+        public ModelDelay DelayAction { get; set; }
+    }
+}
