@@ -222,6 +222,7 @@ namespace FenneRex.WPF
         private void ListaRobos_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (!carregando) LerEscolhas(RoboAtual);
+            dicaParado = null; // a dica era do robô anterior
         }
 
         private List<instabotgram.Model.ModelBotControl> Controles =>
@@ -726,7 +727,7 @@ namespace FenneRex.WPF
             if ((sender as FrameworkElement)?.Tag is string chave && ModelosGram.TryGetValue(chave, out var m))
             {
                 AplicarConfig(m.acoes, m.ritmo, m.limite, null);
-                TextoAgora.Text = m.dica; // mostra o próximo passo (público alvo)
+                TextoAgora.Text = dicaParado = m.dica; // mostra o próximo passo (público alvo)
                 if (alvos.Count == 0 && chave != "faxina")
                 {
                     NovoAlvo.Focus();
@@ -781,7 +782,7 @@ namespace FenneRex.WPF
             int lim = Math.Max(30, Math.Min(150, (int?)res["limite_por_tipo"] ?? 80));
             AplicarConfig(acoes, seg, lim, alvosIa);
             var dica = (string)res["dica"];
-            TextoAgora.Text = string.IsNullOrWhiteSpace(dica) ? "Configurado pela IA. Confira e clique em Iniciar." : "Dica da IA: " + dica.Trim();
+            TextoAgora.Text = dicaParado = string.IsNullOrWhiteSpace(dica) ? "Configurado pela IA. Confira e clique em Iniciar." : "Dica da IA: " + dica.Trim();
         }
 
         // ─── Três cuidados: conta nova (local) + estado grande + segurança pelo ritmo ───
@@ -1010,6 +1011,9 @@ namespace FenneRex.WPF
 
         private bool trabalhando;
 
+        // Dica do modelo ou da IA: fica na barra "Agora" até o robô iniciar ou trocar
+        private string dicaParado;
+
         /// <summary>Mostra o estado do robô que está na frente: conexão, botão Iniciar, checklist e a barra "Agora".</summary>
         private void AtualizarEstado()
         {
@@ -1038,9 +1042,9 @@ namespace FenneRex.WPF
             Marcar(Check3, alvos.Count > 0 || !precisaPublico);
 
             // Barra "Agora": o que o robô está fazendo
-            if (!rodando) ultimaEtapa = null;
+            if (!rodando) ultimaEtapa = null; else dicaParado = null;
             TextoAgora.Text = robo == null ? "Nenhum robô ainda"
-                : !rodando ? (conectado ? "Parado · pronto para iniciar" : "Parado · conecte o Instagram")
+                : !rodando ? (dicaParado ?? (conectado ? "Parado · pronto para iniciar" : "Parado · conecte o Instagram"))
                 : (ultimaEtapa ?? "Rodando agora · veja o Histórico");
         }
     }

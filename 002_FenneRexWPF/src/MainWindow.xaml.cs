@@ -100,7 +100,9 @@ namespace FenneRex.WPF
                 i.Hora.ToString("dd/MM/yyyy HH:mm:ss"), i.Robo,
                 i.Tipo == "ok" ? "Deu certo" : i.Tipo == "erro" ? "Erro" : i.Tipo == "aviso" ? "Aviso" : "Info",
                 "\"" + i.Texto.Replace("\"", "\"\"") + "\"")));
-            File.WriteAllLines(arquivo.FileName, linhas, new UTF8Encoding(true));
+            try { File.WriteAllLines(arquivo.FileName, linhas, new UTF8Encoding(true)); }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            { Aviso.Show(this, "Não deu para salvar o histórico: " + ex.Message, Title); }
         }
 
         private void LimparHistorico_Click(object sender, RoutedEventArgs e)
