@@ -222,7 +222,7 @@ namespace FenneRex.WPF
         private void ListaRobos_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (!carregando) LerEscolhas(RoboAtual);
-            dicaParado = null; // a dica era do robô anterior
+            dicaParado = null; // outro robô, ou a lista refeita ao voltar à aba Ações
         }
 
         private List<instabotgram.Model.ModelBotControl> Controles =>
@@ -1011,7 +1011,7 @@ namespace FenneRex.WPF
 
         private bool trabalhando;
 
-        // Dica do modelo ou da IA: fica na barra "Agora" até o robô iniciar ou trocar
+        // Dica do modelo ou da IA: fica na barra "Agora" até o robô iniciar ou a lista de robôs mudar
         private string dicaParado;
 
         /// <summary>Mostra o estado do robô que está na frente: conexão, botão Iniciar, checklist e a barra "Agora".</summary>
