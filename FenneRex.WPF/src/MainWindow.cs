@@ -153,7 +153,7 @@ namespace FenneRex.WPF
             painelNavegacao.Parent?.Controls.Remove(painelNavegacao);
             painelNavegacao.Dock = System.Windows.Forms.DockStyle.Fill;
 
-            var quadro = new System.Windows.Forms.Panel { Dock = System.Windows.Forms.DockStyle.Fill, BackColor = System.Drawing.Color.FromArgb(242, 245, 244) };
+            var quadro = new System.Windows.Forms.Panel { Dock = System.Windows.Forms.DockStyle.Fill, BackColor = Retema.Fundo };
             quadro.Controls.Add(painelNavegacao);
             quadro.Controls.Add(main);
             Host.Child = quadro;
@@ -637,12 +637,12 @@ namespace FenneRex.WPF
         private void MostrarAba(int id)
         {
             var abas = ConstantsFrames.browsers.tabsBrowsers;
-            var aba = System.Linq.Enumerable.FirstOrDefault(abas.TabPages.Cast<System.Windows.Forms.TabPage>(), a => a.Name == id.ToString());
+            var aba = abas.TabPages.Cast<System.Windows.Forms.TabPage>().FirstOrDefault(a => a.Name == id.ToString());
             if (aba == null)
             {
                 try { ConstantsFrames.browsers.addNewBrowserFunction("Robô " + id.ToString(), id); }
                 catch (Exception ex) { App.Registrar(ex); }
-                aba = System.Linq.Enumerable.FirstOrDefault(abas.TabPages.Cast<System.Windows.Forms.TabPage>(), a => a.Name == id.ToString());
+                aba = abas.TabPages.Cast<System.Windows.Forms.TabPage>().FirstOrDefault(a => a.Name == id.ToString());
             }
             if (aba != null) abas.SelectedTab = aba;
         }
@@ -739,7 +739,7 @@ namespace FenneRex.WPF
         /// <summary>Aplica ações + ritmo + alvos (modelo pronto ou resposta da IA) e grava já.</summary>
         private void AplicarConfig(IEnumerable<string> acoes, int ritmo, int limite, IEnumerable<string> novosAlvos)
         {
-            bool conta_nova = ContaNova;
+            bool contaNova = ContaNova;
             var lista = acoes.Select(a => (a ?? "").ToLowerInvariant()).ToList();
             carregando = true;
             AcaoCurtir.IsChecked = lista.Contains("curtir");
@@ -754,9 +754,9 @@ namespace FenneRex.WPF
                     var tag = v.StartsWith("#") || v.StartsWith("@") ? v : "#" + v;
                     if (!alvos.Contains(tag)) alvos.Add(tag);
                 }
-            int ritmoFinal = conta_nova ? System.Math.Max(ritmo, 120) : ritmo;
+            int ritmoFinal = contaNova ? System.Math.Max(ritmo, 120) : ritmo;
             Ritmo.Value = System.Math.Max(Ritmo.Minimum, System.Math.Min(Ritmo.Maximum, ritmoFinal));
-            Limite.Text = (conta_nova ? System.Math.Min(limite, 60) : limite).ToString();
+            Limite.Text = (contaNova ? System.Math.Min(limite, 60) : limite).ToString();
             carregando = false;
             Mudou(this, new RoutedEventArgs()); // mostra/esconde campos conforme as ações marcadas
             Ritmo_ValueChanged(null, null);

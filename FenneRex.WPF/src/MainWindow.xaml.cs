@@ -271,8 +271,7 @@ namespace FenneRex.WPF
         private void AvancadoRobos_Click(object sender, RoutedEventArgs e)
         {
             // Edição avançada do robô: usa o formulário que já existia
-            var robo = RoboTela;
-            robo?.EditarAvancado();
+            RoboTela?.EditarAvancado();
             AtualizarRobos(tudo: true);
         }
 

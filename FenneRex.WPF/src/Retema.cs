@@ -12,7 +12,7 @@ namespace FenneRex.WPF
     public static class Retema
     {
         public static Color Marca = Color.FromArgb(134, 56, 231);
-        private static readonly Color Fundo = Color.FromArgb(242, 245, 244);
+        internal static readonly Color Fundo = Color.FromArgb(242, 245, 244);
         private static readonly Color Cartao = Color.White;
         private static readonly Color Campo = Color.FromArgb(243, 247, 246);
         private static readonly Color Tinta = Color.FromArgb(31, 42, 40);

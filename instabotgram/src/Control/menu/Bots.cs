@@ -25,7 +25,7 @@ namespace instabotgram.Control.menu
         internal void Atualizar()
         {
             lista.Items.Clear();
-            lista.Items.AddRange(ConstantsBot.botView.Select(r => (object)("Robô " + r.Id)).ToArray());
+            lista.Items.AddRange(ConstantsBot.botView.Select(r => "Robô " + r.Id).ToArray());
         }
 
         /// <summary>Um robô novo, com o próximo número: a pasta do navegador dele e a sua entrada em botView.</summary>
